@@ -83,6 +83,10 @@ public class MenuManager : MonoBehaviour
 
     public int startingPoint = 1;
     /// <summary>
+    /// The score service's address; getScores and createScore are appended to it.
+    /// </summary>
+    public string scoreoidUrl = "https://www.scoreoid.com/api/";
+    /// <summary>
     /// This is a struct, so list elements are copies. The load loop reads an element, changes it
     /// and writes it back with the indexer.
     /// </summary>
@@ -492,7 +496,7 @@ public class MenuManager : MonoBehaviour
     public void LoadOnlineLeaderboard()
     {
         loading = true;
-        string url = "https://www.scoreoid.com/api/getScores";
+        string url = scoreoidUrl + "getScores";
         WWWForm form = new WWWForm();
         form.AddField("game_id", "YOUR_SCOREOID_GAME_ID");
         // "limit={2},10" asks for a page of 10 scores starting at startingPoint. "platform"
@@ -530,7 +534,7 @@ public class MenuManager : MonoBehaviour
     public void SaveOnlineLeaderboard()
     {
         saving = true;
-        string url = "https://www.scoreoid.com/api/createScore";
+        string url = scoreoidUrl + "createScore";
         WWWForm form = new WWWForm();
         form.AddField("game_id", "YOUR_SCOREOID_GAME_ID");
         // The track id goes in "platform", the lap time in "data", and the vehicle index in
