@@ -66,7 +66,7 @@ public static class Commands
                 break;
             case "speed": Find(w[1]).GetComponent<Rigidbody>().velocity = new Vector3(Number(w[2]), Number(w[3]), Number(w[4])); break;
             case "wait": frames = int.Parse(w[1], CultureInfo.InvariantCulture); break;
-            case "show": Console.Write(w.Length > 1 ? ShowObject(w[1]) : Show()); break;
+            case "show": Console.Write(w.Length > 1 ? ShowObject(Rest(line, 1)) : Show()); break;
             case "quit": Engine.QuitRequested = true; return;
             default: throw new ArgumentException("unknown command " + w[0]);
         }
@@ -128,6 +128,7 @@ public static class Commands
         GameObject go = Engine.FindAny(name);
         if (go == null) return "  " + name + ": no such object\n";
         StringBuilder b = new StringBuilder("  " + name + ": " + (go.activeInHierarchy ? "active" : "inactive"));
+        b.Append(", at " + go.transform.position + " turned " + go.transform.eulerAngles);
         UILabel label = go.GetComponent<UILabel>();
         if (label != null) b.Append(", label \"" + Text(label.text) + "\"");
         UISlider slider = go.GetComponent<UISlider>();

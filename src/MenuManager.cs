@@ -885,6 +885,7 @@ public class MenuManager : MonoBehaviour
             else
             {
                 freerideChk.transform.parent.gameObject.SetActive(true);
+                persistentData.trackFreerideMode = freerideMode = freerideChk.isChecked;
             }
             persistentData.selectedTrack = indexT;
             persistentData.trackName = tracks[indexT].trackName;
