@@ -128,7 +128,12 @@ public static class Commands
         GameObject go = Engine.FindAny(name);
         if (go == null) return "  " + name + ": no such object\n";
         StringBuilder b = new StringBuilder("  " + name + ": " + (go.activeInHierarchy ? "active" : "inactive"));
-        b.Append(", at " + go.transform.position + " turned " + go.transform.eulerAngles);
+        if (go.GetComponent<UILabel>() == null && go.GetComponent<UISlider>() == null && go.GetComponent<UICheckbox>() == null && go.GetComponent<UISprite>() == null)
+            b.Append(", at " + go.transform.position + " turned " + go.transform.eulerAngles);
+        AudioSource source = go.GetComponent<AudioSource>();
+        if (source != null)
+            b.AppendFormat(CultureInfo.InvariantCulture, ", audio {0} {1} (volume {2:0.##}{3})", source.clip != null ? source.clip.name : "none",
+                source.isScheduled ? "scheduled" : source.isPlaying ? "playing" : "stopped", source.volume, source.mute ? ", muted" : "");
         UILabel label = go.GetComponent<UILabel>();
         if (label != null) b.Append(", label \"" + Text(label.text) + "\"");
         UISlider slider = go.GetComponent<UISlider>();

@@ -426,8 +426,11 @@ public class MenuManager : MonoBehaviour
     {
         loading = true;
 
-        // Only as many slots as the in-memory list already holds are refreshed from PlayerPrefs.
-        // Keys are the field name plus the list position, e.g. "trackPoints3".
+        // Every slot saved in PlayerPrefs is read, also those saved before a restart, which the
+        // in-memory list does not hold yet. Keys are the field name plus the list position, e.g.
+        // "trackPoints3".
+        while (PlayerPrefs.HasKey("playerName" + playersLocalScore.Count))
+            playersLocalScore.Add(new PlayerLocalScore());
         for (int i = 0; i < playersLocalScore.Count; i++)
         {
             PlayerLocalScore tempPlayerScore = playersLocalScore[i];
@@ -448,6 +451,8 @@ public class MenuManager : MonoBehaviour
     public void SaveLocalLeaderboard()
     {
         saving = true;
+        // The saved slots are read first, so that a save after a restart adds to them.
+        LoadLocalLeaderboard();
         PlayerLocalScore player;
 
         player = new PlayerLocalScore();

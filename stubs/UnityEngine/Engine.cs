@@ -72,7 +72,8 @@ namespace UnityEngine
                     if (t == null || !typeof(Object).IsAssignableFrom(t) || t.Namespace == "UnityEngine" || t.ContainsGenericParameters) continue;
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-                    if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+                    // The runtime runs a static constructor once; a new start runs it again.
+                    if (t.TypeInitializer != null) unsafe { ((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())(); }
                 }
             }
         }
