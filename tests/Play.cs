@@ -50,7 +50,7 @@ public abstract class Play : IDisposable
     protected static bool Active(string name) { return Object(name).activeInHierarchy; }
     protected static PersistentData Data { get { return (PersistentData)UnityEngine.Object.FindObjectOfType(typeof(PersistentData)); } }
     protected static MenuManager Menu { get { return (MenuManager)UnityEngine.Object.FindObjectOfType(typeof(MenuManager)); } }
-    protected static RaceManager Race { get { return (RaceManager)UnityEngine.Object.FindObjectOfType(typeof(RaceManager)); } }
+    protected static RaceManager Race { get { return Get<RaceManager>("RaceManager"); } }
     protected static GameObject Car { get { return Race.playerCar; } }
 
     /// <summary>From the menu to the race's "GO!" on a track (1: race track, 2: its reverse).</summary>
@@ -71,10 +71,10 @@ public abstract class Play : IDisposable
         Engine.RunFrames(frames);
     }
 
-    /// <summary>One lap of the race track: the start line, the three checkpoints, the finish.</summary>
+    /// <summary>One lap of the race track: a slide over the start line, the three checkpoints, the finish.</summary>
     protected static void Lap()
     {
-        Drive(-10, -30, 90, 20, 0, 40);
+        Drive(-10, -30, 60, 20, 0, 40);
         Drive(50, -10, 0, 0, 20, 40);
         Drive(10, 30, 270, -20, 0, 40);
         Drive(-50, 10, 180, 0, -20, 40);
