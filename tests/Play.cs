@@ -8,16 +8,12 @@ using Xunit;
 /// <summary>Starts the game as the example does, through its levels and commands, on a prefs file of the test's own.</summary>
 public abstract class Play : IDisposable
 {
-    static Scoreoid.ScoreoidServer server;
+    protected readonly Scoreoid.ScoreoidServer server = new Scoreoid.ScoreoidServer(Crypto.Encrypt, Crypto.Decrypt);
     protected readonly string prefs = Path.Combine(Path.GetTempPath(), "drift-test-" + Guid.NewGuid() + ".json");
 
     protected Play()
     {
-        if (server == null)
-        {
-            server = new Scoreoid.ScoreoidServer(Crypto.Encrypt, Crypto.Decrypt);
-            server.Start();
-        }
+        server.Start();
         Levels.ScoreoidUrl = server.Url;
         Levels.Register();
         Engine.Out = TextWriter.Null;
@@ -57,7 +53,7 @@ public abstract class Play : IDisposable
     protected static void ToRace(int track = 1, bool freeride = false)
     {
         Run("click RaceButton", "click SelectButton");
-        for (int i = 0; i < track; i++) Run("click RightArrow");
+        while (Data.selectedTrack != track) Run("click RightArrow");
         if (freeride) Run("click FreerideCheckbox");
         Run("click SelectButton", "wait 2", "mouse 500 300 down", "mouse 500 300 up", "wait 260");
     }
@@ -81,5 +77,9 @@ public abstract class Play : IDisposable
         Drive(-10, -30, 90, 20, 0, 40);
     }
 
-    public void Dispose() { File.Delete(prefs); }
+    public void Dispose()
+    {
+        server.Stop();
+        File.Delete(prefs);
+    }
 }
