@@ -1,7 +1,5 @@
 // The host's part: the three levels as the engine's editor would hold them, built in code, with
 // every public field that a script reads set as the inspector would set it.
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class Levels
@@ -130,7 +128,6 @@ public static class Levels
     // Level 1: the menu.
     static void BuildMenu()
     {
-        List<UIButtonMessage> toMenu = new List<UIButtonMessage>();
         GameObject cameraObject = Node("Main Camera", null, 0, 1.5f, -3.3f);
         cameraObject.tag = "MainCamera";
         cameraObject.AddComponent<Camera>();
@@ -138,14 +135,10 @@ public static class Levels
         orbit.minimumDistance = 2f;
         orbit.maximumDistance = 10f;
 
-        GameObject options = Node("OptionsPanel");
-        GameObject ok, cancel;
-        OptionsManager optionsManager = BuildOptions(options, toMenu, out ok, out cancel);
-
-        GameObject ui = Node("UI Root");
-        MenuManager menu;
         GameObject menuObject = Node("MenuManager");
-        menu = menuObject.AddComponent<MenuManager>();
+        MenuManager menu = menuObject.AddComponent<MenuManager>();
+        BuildOptions(Node("OptionsPanel"), menuObject, false);
+        GameObject ui = Node("UI Root");
         menu.scoreoidUrl = ScoreoidUrl;
         menu.nextLevelIndex = Race;
         menu.menuMusicIntro = Source("MenuMusicIntro", menuObject.transform, new AudioClip("Menu Intro", 8f));
@@ -238,9 +231,6 @@ public static class Levels
             Track("Harbour Loop Reverse", "harbour_reverse", showroom, false, true, 2),
             Track("Mountain Pass", "mountain", showroom, false, false, 3)
         };
-
-        foreach (UIButtonMessage m in toMenu) m.target = menuObject;
-        optionsManager.musicVolumeSld.eventReceiver = optionsManager.soundsVolumeSld.eventReceiver = menuObject;
     }
 
     static GameObject Vehicle(string name, GameObject parent, bool undisclosed, CarSpecs.Layout layout, string engine, int power, int powerRpm, int torque, int torqueRpm, CarSpecs.Transmission transmission, CarSpecs.Differential differential, int weight, bool turbo)
@@ -266,14 +256,14 @@ public static class Levels
         return new Track { track = Node("Track " + id, parent.transform), trackName = name, trackId = id, trainingTrack = training, inverseDirection = inverse, levelIndex = Race, numberOfLaps = laps };
     }
 
-    /// <summary>The options panel of both levels; the volume sliders and Cancel speak to the level's audio owner, set by the caller.</summary>
-    static OptionsManager BuildOptions(GameObject panel, List<UIButtonMessage> toAudioOwner, out GameObject ok, out GameObject cancel)
+    /// <summary>The options panel of both levels: the volume sliders and Cancel speak to the level's audio owner; OK and Cancel close a closable panel.</summary>
+    static void BuildOptions(GameObject panel, GameObject audioOwner, bool closable)
     {
         OptionsManager o = panel.AddComponent<OptionsManager>();
         o.steerSensivitySld = Slider("SteerSensitivitySlider", panel.transform, null, null);
         o.difficultySld = Slider("DifficultySlider", panel.transform, null, null);
-        o.musicVolumeSld = Slider("MusicVolumeSlider", panel.transform, null, "OnSliderMusicVolumeChange");
-        o.soundsVolumeSld = Slider("SoundsVolumeSlider", panel.transform, null, "OnSliderSoundsVolumeChange");
+        o.musicVolumeSld = Slider("MusicVolumeSlider", panel.transform, audioOwner, "OnSliderMusicVolumeChange");
+        o.soundsVolumeSld = Slider("SoundsVolumeSlider", panel.transform, audioOwner, "OnSliderSoundsVolumeChange");
         Transform pair = Node("UnitPair", panel.transform).transform;
         o.UnitKmhChk = Checkbox("KmhCheckbox", pair);
         o.UnitMphChk = Checkbox("MphCheckbox", pair);
@@ -298,11 +288,13 @@ public static class Levels
         pair = Node("ShadowsPair", panel.transform).transform;
         o.shadowsOnChk = Checkbox("ShadowsOnCheckbox", pair);
         o.shadowsOffChk = Checkbox("ShadowsOffCheckbox", pair);
-        ok = Button("OptionsOkButton", panel.transform, null, "SaveOptions");
+        GameObject ok = Button("OptionsOkButton", panel.transform, null, "SaveOptions");
         ok.AddComponent<SetOkButtonOptionsMenu>();
-        cancel = Button("OptionsCancelButton", panel.transform, panel, "LoadOptions");
-        toAudioOwner.Add(Message(cancel, null, "OnCancelVolumeChange"));
-        return o;
+        GameObject cancel = Button("OptionsCancelButton", panel.transform, panel, "LoadOptions");
+        Message(cancel, audioOwner, "OnCancelVolumeChange");
+        if (!closable) return;
+        Activates(ok, panel, false);
+        Activates(cancel, panel, false);
     }
 
     // Level 2: the race track.
@@ -446,14 +438,8 @@ public static class Levels
         dialog.SetActive(false);
         Activates(Button("RestartButton", pause.transform, pause, "RestartRace"), dialog, true);
         Activates(Button("QuitButton", pause.transform, pause, "QuitRace"), dialog, true);
-        List<UIButtonMessage> toRace = new List<UIButtonMessage>();
         GameObject options = Node("OptionsPanel", pause.transform);
-        GameObject ok, cancel;
-        OptionsManager optionsManager = BuildOptions(options, toRace, out ok, out cancel);
-        foreach (UIButtonMessage m in toRace) m.target = raceObject;
-        optionsManager.musicVolumeSld.eventReceiver = optionsManager.soundsVolumeSld.eventReceiver = raceObject;
-        Activates(ok, options, false);
-        Activates(cancel, options, false);
+        BuildOptions(options, raceObject, true);
         options.SetActive(false);
         Activates(Button("OptionsButton", pause.transform, null, null), options, true);
         pause.SetActive(false);

@@ -188,7 +188,7 @@ namespace UnityEngine
             if (ps.Length == 1)
             {
                 Type p = ps[0].ParameterType;
-                args = new object[] { arg != null && p.IsInstanceOfType(arg) ? arg : (arg != null && p.IsPrimitive ? Convert.ChangeType(arg, p) : (p.IsValueType ? Activator.CreateInstance(p) : null)) };
+                args = new object[] { arg != null && p.IsInstanceOfType(arg) ? arg : (arg is IConvertible && p.IsPrimitive ? Convert.ChangeType(arg, p) : (p.IsValueType ? Activator.CreateInstance(p) : null)) };
             }
             try { m.Invoke(c, args); }
             catch (TargetInvocationException e)
