@@ -8,11 +8,11 @@ using System.Text;
 /// </summary>
 public static class Crypto
 {
-	public static string key = "YOUR_SCOREOID_ENCRYPTION_KEY";
+	const string Key = "YOUR_SCOREOID_ENCRYPTION_KEY";
 
 	static byte[] KeyBytes()
 	{
-		return SHA256.HashData(Encoding.UTF8.GetBytes(key));
+		return SHA256.HashData(Encoding.UTF8.GetBytes(Key));
 	}
 
 	public static string Encrypt(string plainText)

@@ -9,7 +9,7 @@ public class WrongDirectionChecker : MonoBehaviour
 	public GameObject waypointContainer;
 	public bool freerideMode;
 	public bool wrongDirection;
-	public float minimumSpeed = 1f;
+	const float MinimumSpeed = 1f;
 
 	void Update()
 	{
@@ -21,7 +21,7 @@ public class WrongDirectionChecker : MonoBehaviour
 		Vector3 velocity = rigidbody != null ? rigidbody.velocity : Vector3.zero;
 		velocity.y = 0;
 		// Standing still keeps the last reading.
-		if (velocity.magnitude < minimumSpeed)
+		if (velocity.magnitude < MinimumSpeed)
 			return;
 
 		Transform container = waypointContainer.transform;

@@ -80,7 +80,7 @@ public class CameraAndInputTests : Play
         Assert.True(view.transform.position.y >= orbit.minHeight - 1e-4f);
     }
 
-    static CarController Car(System.Type controller)
+    static CarController TestCar(System.Type controller)
     {
         GameObject car = new GameObject("Test car");
         car.AddComponent<Rigidbody>();
@@ -94,7 +94,7 @@ public class CameraAndInputTests : Play
     [Fact]
     public void OnScreenButtonsDriveTheCarWhileHeldAndTheEmptyControllerGivesOnlyTheClutch()
     {
-        CarController gui = Car(typeof(GUICarController));
+        CarController gui = TestCar(typeof(GUICarController));
         Run("mouse 140 718 down", "wait 1");
         Assert.Equal(1f, gui.throttleInput);
         Run("mouse 140 548", "wait 1");
@@ -107,7 +107,7 @@ public class CameraAndInputTests : Play
         Run("mouse 220 628 up", "wait 1");
         Assert.Equal(0f, gui.steerInput);
 
-        CarController empty = Car(typeof(EmptyCarController));
+        CarController empty = TestCar(typeof(EmptyCarController));
         empty.externalClutchInput = 0.7f;
         Run("mouse 140 718 down", "wait 1");
         Assert.Equal(0f, empty.throttleInput);
