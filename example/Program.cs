@@ -130,6 +130,8 @@ public static class Commands
         StringBuilder b = new StringBuilder("  " + name + ": " + (go.activeInHierarchy ? "active" : "inactive"));
         if (go.GetComponent<UILabel>() == null && go.GetComponent<UISlider>() == null && go.GetComponent<UICheckbox>() == null && go.GetComponent<UISprite>() == null)
             b.Append(", at " + go.transform.position + " turned " + go.transform.eulerAngles);
+        ParticleSystem particles = go.GetComponent<ParticleSystem>();
+        if (particles != null) b.Append(particles.isPlaying ? ", particles playing" : ", particles stopped");
         AudioSource source = go.GetComponent<AudioSource>();
         if (source != null)
             b.AppendFormat(CultureInfo.InvariantCulture, ", audio {0} {1} (volume {2:0.##}{3})", source.clip != null ? source.clip.name : "none",

@@ -304,12 +304,10 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>The host's look-up: the first object of that name, active or not.</summary>
+        /// <summary>The host's look-up: the first active object of that name, else the first inactive one.</summary>
         public static GameObject FindAny(string name)
         {
-            foreach (GameObject go in objects)
-                if (go.name == name) return go;
-            return null;
+            return Find(name) ?? objects.Find(go => go.name == name);
         }
 
         public static List<GameObject> Roots()
