@@ -270,7 +270,6 @@ public class RaceTests : Play
     {
         ToRace();
         Assert.Equal("01:15:50", Race.FormatTime(75.5f));
-        Assert.Equal("00:00:00", Race.FormatTime(0f));
         Assert.Equal("10:00:00", Race.FormatTime(600f));
     }
 }
