@@ -37,7 +37,6 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         public bool ignoreListenerVolume;
-        public bool ignoreListenerPause;
         public float minDistance = 1f;
         public float maxDistance = 500f;
         [System.NonSerialized] bool playing;
@@ -55,7 +54,6 @@ namespace UnityEngine
         public bool isPlaying { get { return playing; } }
         /// <summary>Whether a scheduled start is still to come.</summary>
         public bool isScheduled { get { return playing && AudioSettings.dspTime < startAt; } }
-        public float time { get { return position; } }
         public int timeSamples
         {
             get { return clip == null ? 0 : (int)(position * clip.frequency); }
@@ -88,7 +86,7 @@ namespace UnityEngine
 
         internal void Advance(float dt)
         {
-            if (AudioListener.pause && !ignoreListenerPause) return;
+            if (AudioListener.pause) return;
             for (int i = oneShots.Count - 1; i >= 0; i--)
             {
                 oneShotTimes[i] += dt;

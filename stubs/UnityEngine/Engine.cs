@@ -56,7 +56,6 @@ namespace UnityEngine
             QuitRequested = false;
             Printed.Clear();
             Time.timeScale = 1f;
-            Time.frameCount = 0;
             Input.Clear();
             AudioListener.pause = false;
             AudioListener.volume = 1f;
@@ -112,10 +111,8 @@ namespace UnityEngine
         {
             if (pendingLevel >= 0) LoadLevel(pendingLevel);
             float dt = 0.02f;
-            Time.frameCount++;
             realTime += dt;
             frameDelta = dt * Time.timeScale;
-            Time.time += frameDelta;
             Input.BeginFrame();
             foreach (Component c in Behaviours())
             {
@@ -322,7 +319,7 @@ namespace UnityEngine
             return null;
         }
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -337,8 +334,8 @@ namespace UnityEngine
             }
             finally { building = wasBuilding; }
             Transform t = copy.transform;
-            t.localPosition = position ?? source.transform.position;
-            t.localRotation = rotation ?? source.transform.rotation;
+            t.localPosition = position;
+            t.localRotation = rotation;
             t.localScale = source.transform.localScale;
             copy.name = source.name + "(Clone)";
             if (copy.activeInHierarchy) Activate(copy);
@@ -430,17 +427,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1f;
-        public static float time;
-        public static int frameCount;
-        public static float fixedDeltaTime { get { return Engine.FixedStep; } }
         public static float deltaTime { get { return Engine.inFixedUpdate ? Engine.FixedStep : Engine.frameDelta; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.realTime; } }
     }
 
     public static class Application
     {
         public static int loadedLevel { get { return Engine.LoadedLevel; } }
-        public static bool isPlaying { get { return true; } }
         /// <summary>The level is loaded at the end of the frame.</summary>
         public static void LoadLevel(int index) { Engine.RequestLevel(index); }
         public static void Quit()

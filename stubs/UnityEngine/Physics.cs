@@ -14,16 +14,12 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
-        public bool isKinematic;
     }
 
     public class Collider : Component
     {
         public bool isTrigger;
         public PhysicMaterial sharedMaterial;
-        [SerializeField] bool enabledState = true;
-        public bool enabled { get { return enabledState; } set { enabledState = value; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         public Rigidbody attachedRigidbody
         {
@@ -73,16 +69,12 @@ namespace UnityEngine
         public Collider collider;
         public ContactPoint[] contacts;
         public Vector3 relativeVelocity;
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
-        public Collider collider;
     }
 
     public struct LayerMask
@@ -104,7 +96,7 @@ namespace UnityEngine
             foreach (GameObject go in Engine.objects)
                 if (go.activeInHierarchy)
                     foreach (Component c in go.components)
-                        if (c is Collider && ((Collider)c).enabled && !c.destroyed) all.Add((Collider)c);
+                        if (c is Collider && !c.destroyed) all.Add((Collider)c);
             return all;
         }
 
@@ -115,7 +107,7 @@ namespace UnityEngine
             foreach (Collider c in colliders)
             {
                 Rigidbody body = c.attachedRigidbody;
-                if (body != null && !body.isKinematic && moved.Add(body)) body.transform.position += body.velocity * dt;
+                if (body != null && moved.Add(body)) body.transform.position += body.velocity * dt;
             }
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             foreach (Collider a in colliders)
@@ -184,22 +176,19 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
                 float near = float.MinValue, far = float.MaxValue;
-                int hitAxis = 0;
                 bool miss = false;
                 for (int i = 0; i < 3 && !miss; i++)
                 {
                     if (Math.Abs(dir[i]) < 1e-8f) { miss = origin[i] < b.min[i] || origin[i] > b.max[i]; continue; }
                     float t1 = (b.min[i] - origin[i]) / dir[i], t2 = (b.max[i] - origin[i]) / dir[i];
                     if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                    if (t1 > near) { near = t1; hitAxis = i; }
+                    near = Math.Max(near, t1);
                     far = Math.Min(far, t2);
                     miss = near > far;
                 }
                 // A ray that starts inside a collider does not hit it.
                 if (miss || near < 0 || near > maxDistance || (found && near >= hitInfo.distance)) continue;
-                Vector3 normal = Vector3.zero;
-                normal[hitAxis] = dir[hitAxis] > 0 ? -1f : 1f;
-                hitInfo = new RaycastHit { point = origin + dir * near, normal = normal, distance = near, collider = c };
+                hitInfo = new RaycastHit { point = origin + dir * near, distance = near };
                 found = true;
             }
             return found;

@@ -20,7 +20,7 @@ namespace UnityEngine
                 values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
         }
 
-        // Each value is kept with its type: "i:", "f:" or "s:".
+        // Each value is kept with its type: "i:" or "s:".
         static string Get(string key, char type)
         {
             string v;
@@ -33,17 +33,11 @@ namespace UnityEngine
             string v = Get(key, 'i');
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v = Get(key, 'f');
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key, 's') ?? defaultValue;
         }
         public static void SetInt(string key, int value) { values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { values[key] = "s:" + value; }
 
         public static void Save()
