@@ -28,8 +28,6 @@ namespace UnityEngine
         public static List<string> Printed = new List<string>();
         /// <summary>Script exceptions are printed and the frame goes on, as in the engine; tests may ask for them to be thrown.</summary>
         public static bool ThrowExceptions;
-        /// <summary>When set, a coroutine waiting on a WWW waits for its answer (bounded) instead of retrying next frame.</summary>
-        public static bool AwaitRequests = true;
         public static bool QuitRequested;
         public static int LoadedLevel = -1;
 
@@ -417,7 +415,8 @@ namespace UnityEngine
             {
                 if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { coroutines.Remove(c); continue; }
                 WWW www = c.routine.Current as WWW;
-                if (www != null && !www.isDone && AwaitRequests) www.Wait();
+                // A coroutine waiting on a WWW waits for its answer (bounded), so that runs repeat.
+                if (www != null && !www.isDone) www.Wait();
                 if (www != null && !www.isDone) continue;
                 if (!Step(c)) coroutines.Remove(c);
             }
