@@ -102,6 +102,7 @@ public class UIManager : MonoBehaviour
 		// here.
 		pointsManager.totalPointsLabel = totalPointsLabel;
 		pointsManager.partialPointsLabel = partialPointsLabel;
+		pointsManager.driftAngleLabel = driftAngleLabel;
 		
         nguiDashBoard = raceManager.playerCar.GetComponent<NGUIDashBoard>();
 		nguiDashBoard.speedLabel = speedLabel;
