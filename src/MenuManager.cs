@@ -740,6 +740,7 @@ public class MenuManager : MonoBehaviour
         if (indexLead < 1)
             indexLead = tracks.Length - 1;
         selectionNameLabel.text = tracks[indexLead].trackName;
+        startingPoint = 1;
 
         if (leaderboardOnlineChk.isChecked)
             LoadOnlineLeaderboard();
@@ -757,6 +758,7 @@ public class MenuManager : MonoBehaviour
         if (indexLead > tracks.Length - 1)
             indexLead = 1;
         selectionNameLabel.text = tracks[indexLead].trackName;
+        startingPoint = 1;
 
         if (leaderboardOnlineChk.isChecked)
             LoadOnlineLeaderboard();
