@@ -484,7 +484,7 @@ public class RaceManager : MonoBehaviour
 				raceStatsManager.totalPoints.text = persistentData.totalPoints.ToString();
 				raceStatsManager.cashEarned.text = tempCash + "$ (Total: " + persistentData.cash + "$)";
 				raceStatsManager.longestDrift.text = RoundTo(pointsManager.bestDriftTime, 1) + " secs";
-				raceStatsManager.topDriftSpeed.text = Mathf.Round(pointsManager.bestDriftSpeed) + (persistentData.UnitKmh == true ? " Kmh" : " MPH");
+				raceStatsManager.topDriftSpeed.text = Mathf.Round(persistentData.UnitKmh == true ? pointsManager.bestDriftSpeed : pointsManager.bestDriftSpeed / 1.609344f) + (persistentData.UnitKmh == true ? " Kmh" : " MPH");
 				raceStatsManager.biggestDriftAngle.text = RoundTo(pointsManager.bestDriftAngle, 1) + " degrees";
 				
                 if (persistentData.UnitKmh == true)
