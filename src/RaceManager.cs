@@ -358,7 +358,8 @@ public class RaceManager : MonoBehaviour
             }           
             // Only when a time limit is set does the countdown have meaning; with timeLimitPerLap
             // 0 it starts at once with leftTimer 0 and ends the race as "TIME UP!".
-            if (raceTimer >= timeLimitPerLap * numberOfLaps * 0.9f && timeLeftTimer != null)
+            // After a finish with time left the count stops, so it cannot end the race again.
+            if (raceTimer >= timeLimitPerLap * numberOfLaps * 0.9f && timeLeftTimer != null && (raceEnded == false || leftTimer <= 0f))
             {
                 if (leftTimer > 0f)
                 {
