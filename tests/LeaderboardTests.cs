@@ -74,12 +74,12 @@ public class LeaderboardTests : Play
     }
 
     [Fact]
-    public void OnlinePagesOfTenGoForwardAndBackButNotBeforeTheFirst()
+    public void OnlinePagesOfTenGoForwardAndBackButNotBeforeTheFirstAndEachTrackStartsAtItsFirst()
     {
-        for (int i = 1; i <= 12; i++)
+        for (int i = 1; i <= 13; i++)
         {
             Data.playerName = "P" + i;
-            Data.trackId = "harbour";
+            Data.trackId = i <= 12 ? "harbour" : "harbour_reverse";
             Data.trackPoints = i * 100;
             Menu.SaveOnlineLeaderboard();
             Run("wait 1");
@@ -96,6 +96,9 @@ public class LeaderboardTests : Play
         Run("click LeftArrow");
         Assert.Equal(1, Menu.startingPoint);
         Assert.Equal(printed, Engine.Printed.Count);
+        Run("click RightArrow", "click RightArrowTracks");
+        Assert.Equal(new[] { "1" }, Rows("labelRank"));
+        Assert.Equal(new[] { "P13" }, Rows("labelUsername"));
 
         Run("click RightArrow", "wait 1", "click LocalCheckbox");
         Assert.Equal(1, Menu.startingPoint);

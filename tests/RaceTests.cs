@@ -54,7 +54,7 @@ public class RaceTests : Play
     }
 
     [Fact]
-    public void TimeLimitCountsDownThenEndsTheRaceWithDashes()
+    public void TimeLimitCountsDownThenEndsTheRaceWithDashesButNotAfterAFinish()
     {
         ToRace();
         Engine.RunFrames(5390);
@@ -69,6 +69,21 @@ public class RaceTests : Play
         Assert.Equal("-", Text("StatsRaceTime"));
         Assert.Equal("-", Text("StatsClosestDriftToWall"));
         Assert.Equal("0$ (Total: 500$)", Text("StatsCashEarned"));
+
+        Restart();
+        ToRace();
+        Lap();
+        Engine.RunFrames(5550);
+        Lap();
+        Assert.False(Active("TimeLeft"));
+        Engine.RunFrames(100);
+        Assert.Equal("01:57", Text("Timer").Substring(0, 5));
+        Assert.Equal("RACE  ENDED!", Text("Counter"));
+        Engine.RunFrames(60);
+        Assert.True(Active("RaceStats"));
+        Assert.Contains("(Slow Race Penalty: -", Text("StatsRaceTime"));
+        Assert.True(Data.totalPoints > 0);
+        Assert.Equal((int)Data.totalPoints, PlayerPrefs.GetInt("totalPoints"));
     }
 
     [Fact]
@@ -95,6 +110,7 @@ public class RaceTests : Play
         Assert.Equal(0, points.partialPoints);
         Drive(-50, -30, 60, 20, 0, 100);
         Assert.Equal(2, points.driftComboFactor);
+        Assert.Equal("drift angle: 30", Text("DriftAngle"));
         Drive(-10, -30, 60, 20, 0, 50);
         Assert.Equal(3, points.driftComboFactor);
         Drive(10, -30, 60, 20, 0, 70);
@@ -194,7 +210,7 @@ public class RaceTests : Play
         Assert.StartsWith(total + " (Best Combo X", Text("StatsRacePoints"));
         Assert.Equal(total.ToString(), Text("StatsTotalPoints"));
         Assert.Equal("Race Statistics for Harbour Loop", Text("StatsTrackName"));
-        Assert.EndsWith(" Kmh", Text("StatsTopDriftSpeed"));
+        Assert.Equal("72 Kmh", Text("StatsTopDriftSpeed"));
         Assert.Equal(total, PlayerPrefs.GetInt("totalPoints"));
         Run("click ContinueButton", "wait 1");
         Assert.Equal(total.ToString(), Text("TotalPoints"));
@@ -213,7 +229,7 @@ public class RaceTests : Play
         Engine.RunFrames(160);
         Assert.Contains("(Slow Race Penalty: -", Text("StatsRaceTime"));
         Assert.EndsWith(" inches", Text("StatsClosestDriftToWall"));
-        Assert.EndsWith(" MPH", Text("StatsTopDriftSpeed"));
+        Assert.Equal("45 MPH", Text("StatsTopDriftSpeed"));
     }
 
     [Fact]
