@@ -8,6 +8,8 @@ public static class Levels
     /// <summary>Where the menu's score service URL points ("…/api/").</summary>
     public static string ScoreoidUrl = "https://www.scoreoid.com/api/";
     const int CarLayer = 8, IgnoreRaycast = 2;
+    /// <summary>The walls' material, the asset that the car's sparks look for.</summary>
+    static readonly PhysicMaterial WallMaterial = new PhysicMaterial("Wall");
 
     public static void Register()
     {
@@ -118,6 +120,7 @@ public static class Levels
         SparkManager sparks = car.AddComponent<SparkManager>();
         sparks.leftSparkles = Node("LeftSparkles", car.transform, -0.9f, 0, 0).AddComponent<ParticleSystem>();
         sparks.rightSparkles = Node("RightSparkles", car.transform, 0.9f, 0, 0).AddComponent<ParticleSystem>();
+        sparks.wallMaterial = WallMaterial;
         GameObject map = Node("MapCamera", car.transform, 0, 80, 0);
         map.transform.localEulerAngles = new Vector3(90, 0, 0);
         map.AddComponent<Camera>();
@@ -309,11 +312,11 @@ public static class Levels
         // A closed route around a block: the road is the 20 m wide ring between the outer walls
         // (x ±60, z ±40) and the inner block (x ±40, z ±20), driven anticlockwise from the south.
         GameObject walls = Node("Walls");
-        Box("WallNorth", walls.transform, new Vector3(0, 1, 40.5f), new Vector3(122, 2, 1), false);
-        Box("WallSouth", walls.transform, new Vector3(0, 1, -40.5f), new Vector3(122, 2, 1), false);
-        Box("WallEast", walls.transform, new Vector3(60.5f, 1, 0), new Vector3(1, 2, 82), false);
-        Box("WallWest", walls.transform, new Vector3(-60.5f, 1, 0), new Vector3(1, 2, 82), false);
-        Box("InnerBlock", walls.transform, new Vector3(0, 1, 0), new Vector3(80, 2, 40), false);
+        Box("WallNorth", walls.transform, new Vector3(0, 1, 40.5f), new Vector3(122, 2, 1), false).sharedMaterial = WallMaterial;
+        Box("WallSouth", walls.transform, new Vector3(0, 1, -40.5f), new Vector3(122, 2, 1), false).sharedMaterial = WallMaterial;
+        Box("WallEast", walls.transform, new Vector3(60.5f, 1, 0), new Vector3(1, 2, 82), false).sharedMaterial = WallMaterial;
+        Box("WallWest", walls.transform, new Vector3(-60.5f, 1, 0), new Vector3(1, 2, 82), false).sharedMaterial = WallMaterial;
+        Box("InnerBlock", walls.transform, new Vector3(0, 1, 0), new Vector3(80, 2, 40), false).sharedMaterial = WallMaterial;
 
         GameObject checkPoints = Node("CheckPoints");
         Box("CheckPointEast", checkPoints.transform, new Vector3(50, 1, 0), new Vector3(20, 4, 1), true).gameObject.AddComponent<CheckPoint>();

@@ -10,7 +10,7 @@ public class SparkManager : MonoBehaviour
 	
 	bool leftSparklesOn = false;
 	bool rightSparklesOn = false;
-	PhysicMaterial wallMaterial;
+	public PhysicMaterial wallMaterial;
 
 	void Start()
 	{		
@@ -38,7 +38,7 @@ public class SparkManager : MonoBehaviour
 		// within ±0.5 neither side is flagged.
 		Vector3 localPoint = transform.InverseTransformPoint(collInfo.contacts[0].point);	
 		
-		if (localPoint.x > 0.5f)
+		if (collInfo.collider.sharedMaterial == wallMaterial && localPoint.x > 0.5f)
 		{
 			rightSparklesOn = true;
 		}

@@ -194,6 +194,11 @@ public class RaceTests : Play
         Assert.False(sparks.rightSparkles.isPlaying);
         Drive(-20, -30, 90, 20, 0, 3);
         Assert.False(sparks.leftSparkles.isPlaying);
+        GameObject crate = new GameObject("Crate");
+        crate.transform.position = new Vector3(-20, 1, -27);
+        crate.AddComponent<BoxCollider>().size = new Vector3(10, 2, 4);
+        Drive(-20, -29.5f, 90, 20, 0, 3);
+        Assert.False(sparks.leftSparkles.isPlaying);
     }
 
     [Fact]
