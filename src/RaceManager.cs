@@ -326,7 +326,8 @@ public class RaceManager : MonoBehaviour
                             else
                             {
                                 // Starting a new lap clears every passed flag, including the
-                                // finish, so the next lap has to pass them all again.
+                                // finish, and disables the finish until the checkpoints are
+                                // passed, so the next lap has to pass them all again.
                                 i = 0;
                                 ResetCheckPoints();
                                 currentLap++;
@@ -550,6 +551,7 @@ public class RaceManager : MonoBehaviour
             }
         }
         endPoint.passed = false;
+        endPoint.gameObject.SetActive(false);
         nextCheckPoint = null;
     }
     

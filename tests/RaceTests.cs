@@ -38,7 +38,7 @@ public class RaceTests : Play
         Lap();
         Assert.Equal("2/2", Text("LapCounter"));
         Assert.NotEqual("00:00:00", Text("Timer"));
-        Assert.True(Active("StartPoint(Clone)"));
+        Assert.False(Active("StartPoint(Clone)"));
         Lap();
         Assert.Equal("RACE  ENDED!", Text("Counter"));
         Assert.True(Race.raceEnded);
@@ -77,7 +77,7 @@ public class RaceTests : Play
         Lap();
         Assert.False(Active("TimeLeft"));
         Engine.RunFrames(100);
-        Assert.Equal("01:57", Text("Timer").Substring(0, 5));
+        Assert.Equal("01:58", Text("Timer").Substring(0, 5));
         Assert.Equal("RACE  ENDED!", Text("Counter"));
         Engine.RunFrames(60);
         Assert.True(Active("RaceStats"));
