@@ -101,9 +101,9 @@ public class PointsManager : MonoBehaviour
 		// Scaling by 0.95 keeps the corner markers just inside the collider, so the rays do not
 		// start inside the body they touch.
 		Vector3 auxPosition = myTransform.InverseTransformPoint(bounds.center - bounds.extents*0.95f);
-		// An existing object with this name is reused; only a missing one is built from the
-		// bounds.
-		boundPositionRearLeft = GameObject.Find("boundPositionRearLeft");
+		// An existing child of this car with this name is reused; only a missing one is built
+		// from the bounds.
+		boundPositionRearLeft = FindMarker("boundPositionRearLeft");
 		if (boundPositionRearLeft == null)
 		{
 			boundPositionRearLeft = new GameObject("boundPositionRearLeft");
@@ -111,7 +111,7 @@ public class PointsManager : MonoBehaviour
 			boundPositionRearLeft.transform.localPosition = new Vector3(auxPosition.x, auxPosition.y+bounds.extents.y*0.5f, auxPosition.z);
 		}
 
-		boundPositionRearRight = GameObject.Find("boundPositionRearRight");
+		boundPositionRearRight = FindMarker("boundPositionRearRight");
 		if (boundPositionRearRight == null)
 		{
 			boundPositionRearRight = new GameObject("boundPositionRearRight");
@@ -119,7 +119,7 @@ public class PointsManager : MonoBehaviour
 			boundPositionRearRight.transform.localPosition = new Vector3(-auxPosition.x, auxPosition.y+bounds.extents.y*0.5f, auxPosition.z);
 		}
 
-		boundPositionFrontLeft = GameObject.Find("boundPositionFrontLeft");
+		boundPositionFrontLeft = FindMarker("boundPositionFrontLeft");
 		if (boundPositionFrontLeft == null)
 		{
 			boundPositionFrontLeft = new GameObject("boundPositionFrontLeft");
@@ -127,7 +127,7 @@ public class PointsManager : MonoBehaviour
 			boundPositionFrontLeft.transform.localPosition = new Vector3(-auxPosition.x, auxPosition.y+bounds.extents.y*0.5f, -auxPosition.z);
 		}
 
-		boundPositionFrontRight = GameObject.Find("boundPositionFrontRight");
+		boundPositionFrontRight = FindMarker("boundPositionFrontRight");
 		if (boundPositionFrontRight == null)
 		{
 			boundPositionFrontRight = new GameObject("boundPositionFrontRight");
@@ -151,6 +151,15 @@ public class PointsManager : MonoBehaviour
 			aux *= 2;
 
 		return aux;
+	}
+
+	/// <summary>
+	/// The child of this car with that name, or null, so another car's markers are never taken.
+	/// </summary>
+	GameObject FindMarker(string markerName)
+	{
+		Transform marker = myTransform.Find(markerName);
+		return marker != null ? marker.gameObject : null;
 	}
 	
 	void FixedUpdate()
@@ -292,14 +301,16 @@ public class PointsManager : MonoBehaviour
 			{
 				partialTime2 += Time.deltaTime;
 
-				// The best angle is saved only after it has been beaten for more than 0.25 s, so
-				// brief spikes are not counted.
+				// The best angle is saved only after it has been beaten for more than 0.25 s in a
+				// row, so brief spikes are not counted.
 				if (partialTime2 > 0.25f)
 				{
 					bestDriftAngle = driftAngle;
 					partialTime2 = 0.0f;					
 				}
 			}
+			else
+				partialTime2 = 0.0f;
 		}
 		else
 			driftTime = 0.0f;

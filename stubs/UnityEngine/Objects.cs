@@ -191,6 +191,7 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
+        public Transform Find(string name) { return children.Find(c => c.name == name); }
 
         public Transform parent
         {
