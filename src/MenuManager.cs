@@ -189,6 +189,11 @@ public class MenuManager : MonoBehaviour
         if(referenceEntry != null)
             referenceEntry.SetActive(false);
 
+        // Init runs again from OnGoBack, so each handler is taken off before it is added.
+        leaderboardOnlineChk.onStateChange -= OnActivateOnline;
+        leaderboardLocalChk.onStateChange -= OnActivateLocal;
+        freerideChk.onStateChange -= OnActivateFreeride;
+        raceChk.onStateChange -= OnActivateRace;
         leaderboardOnlineChk.onStateChange += OnActivateOnline;
         leaderboardLocalChk.onStateChange += OnActivateLocal;
         freerideChk.onStateChange += OnActivateFreeride;
@@ -544,7 +549,7 @@ public class MenuManager : MonoBehaviour
         form.AddField("game_id", "YOUR_SCOREOID_GAME_ID");
         // The track id goes in "platform", the lap time in "data", and the vehicle index in
         // "difficulty". The rendering code reads these fields back the same way.
-        string secret_string = string.Format("api_key={0}&response=json&username={1}&platform={2}&data={3}&score={4}&difficulty={5}", "YOUR_SCOREOID_API_KEY", persistentData.playerName, persistentData.trackId, persistentData.trackTime, persistentData.trackPoints, persistentData.selectedVehicle);
+        string secret_string = string.Format("api_key={0}&response=json&username={1}&platform={2}&data={3}&score={4}&difficulty={5}", "YOUR_SCOREOID_API_KEY", WWW.EscapeURL(persistentData.playerName), persistentData.trackId, persistentData.trackTime, persistentData.trackPoints, persistentData.selectedVehicle);
         secret_string = Crypto.Encrypt(secret_string);
         form.AddField("s", secret_string);
 

@@ -81,14 +81,14 @@ namespace Scoreoid
             throw new ArgumentException("unknown method " + path);
         }
 
-        // The game writes the query without escaping, so it is split on & and = only.
+        // The query is split on & and =, and each value unescaped, as the game escapes the name.
         static NameValueCollection ParseQuery(string query)
         {
             NameValueCollection values = new NameValueCollection();
             foreach (string pair in query.Split('&'))
             {
                 int eq = pair.IndexOf('=');
-                if (eq > 0) values[pair.Substring(0, eq)] = pair.Substring(eq + 1);
+                if (eq > 0) values[pair.Substring(0, eq)] = HttpUtility.UrlDecode(pair.Substring(eq + 1));
             }
             return values;
         }

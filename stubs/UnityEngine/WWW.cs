@@ -41,6 +41,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Escapes a value for a query string (a space becomes "+").</summary>
+        public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
+
         internal void Wait() { request.Wait(TimeSpan.FromSeconds(15)); }
     }
 }
