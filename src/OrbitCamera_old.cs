@@ -132,7 +132,7 @@ public class OrbitCamera_old : MonoBehaviour {
 		view.transform.position = _orbitCenter;
 		view.transform.rotation = Quaternion.LookRotation(Vector3.forward);
 		view.transform.RotateAround(_orbitCenter, Vector3.up, azimuthAngle);
-		view.transform.RotateAround(_orbitCenter, transform.right, tiltAngle);
+		view.transform.RotateAround(_orbitCenter, view.transform.right, tiltAngle);
 		
 		view.transform.Translate(0, 0, -distance);
 

@@ -198,6 +198,8 @@ public class RaceAudioManager : MonoBehaviour {
 		if(backgroundMusicSource != null) {
 			backgroundMusicSource.volume = persistentData.musicVolume;
 		}
-		AudioListener.volume = persistentData.soundsVolume;
+		if(persistentData != null) {
+			AudioListener.volume = persistentData.soundsVolume;
+		}
 	}
 }
