@@ -27,86 +27,84 @@ public class OrbitCamera : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		this.targetRotation = Quaternion.Euler(this.pitch, this.x, 0f);
-		this.vdistance = new Vector3(0f, this.y, -this.distance);
-		this.targetPosition = this.targetRotation * this.vdistance;
-		this.cameraOnPosition = false;
+		targetRotation = Quaternion.Euler(pitch, x, 0f);
+		vdistance = new Vector3(0f, y, -distance);
+		targetPosition = targetRotation * vdistance;
+		cameraOnPosition = false;
 	}
 
 	private void LateUpdate()
 	{
-		if (this.cameraOnPosition)
+		if (cameraOnPosition)
 		{
 			// Mouse dragging is ignored while touching, since touch input can also drive the mouse
 			// button on mobile. Squaring the axis keeps small moves fine and large moves fast.
 			if (Input.GetMouseButton(0) && Input.touchCount == 0)
 			{
-				this.x += Input.GetAxis("Mouse X") * Mathf.Abs(Input.GetAxis("Mouse X")) * this.xSpeed;
-				this.pitch -= Input.GetAxis("Mouse Y") * Mathf.Abs(Input.GetAxis("Mouse Y")) * this.pitchSpeed;
+				x += Input.GetAxis("Mouse X") * Mathf.Abs(Input.GetAxis("Mouse X")) * xSpeed;
+				pitch -= Input.GetAxis("Mouse Y") * Mathf.Abs(Input.GetAxis("Mouse Y")) * pitchSpeed;
 			}
 			else if (Input.touchCount == 1)
 			{
-				this.x += Input.GetTouch(0).deltaPosition.x * this.xSpeed;
-				this.pitch -= Input.GetTouch(0).deltaPosition.y * this.pitchSpeed;
+				x += Input.GetTouch(0).deltaPosition.x * xSpeed;
+				pitch -= Input.GetTouch(0).deltaPosition.y * pitchSpeed;
 			}
 			else
 			{
 				// With no input the camera slowly auto-orbits at 5 degrees per second.
-				this.x += Time.deltaTime * 5f;
+				x += Time.deltaTime * 5f;
 			}
-			this.pitch = Mathf.Clamp(this.pitch, -18f, 60f);
+			pitch = Mathf.Clamp(pitch, -18f, 60f);
 			// Yaw is smoothed over 0.3 seconds; pitch is applied directly.
-			this.xSmooth = Mathf.SmoothDamp(this.xSmooth, this.x, ref this.xVelocity, this.smoothTime);
+			xSmooth = Mathf.SmoothDamp(xSmooth, x, ref xVelocity, smoothTime);
 			if (Input.touchCount > 1 && (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved))
 			{
 				Touch touch = Input.GetTouch(0);
 				Touch touch2 = Input.GetTouch(1);
-				this.curDist = Vector2.Distance(touch.position, touch2.position);
+				curDist = Vector2.Distance(touch.position, touch2.position);
 				// Fingers moving apart zoom in and moving together zoom out; the step is the
 				// difference of the two finger deltas, scaled by 0.01.
-				if (this.curDist > this.lastDist)
+				if (curDist > lastDist)
 				{
 					// lastDist persists between gestures, so the first frame of a new pinch
 					// compares against the previous pinch's final spread.
-					this.distance -= Vector2.Distance(touch.deltaPosition, touch2.deltaPosition) * this.pinchSpeed * 0.01f;
+					distance -= Vector2.Distance(touch.deltaPosition, touch2.deltaPosition) * pinchSpeed * 0.01f;
 				}
 				else
 				{
-					this.distance += Vector2.Distance(touch.deltaPosition, touch2.deltaPosition) * this.pinchSpeed * 0.01f;
+					distance += Vector2.Distance(touch.deltaPosition, touch2.deltaPosition) * pinchSpeed * 0.01f;
 				}
-				this.lastDist = this.curDist;
+				lastDist = curDist;
 			}
 			else if (Input.GetAxis("Mouse ScrollWheel") != 0f)
 			{
-				this.distance += Input.GetAxis("Mouse ScrollWheel");
+				distance += Input.GetAxis("Mouse ScrollWheel");
 			}
 			// Distance is clamped to the minimum and maximum range after every input source.
-			if (this.distance <= this.minimumDistance)
+			if (distance <= minimumDistance)
 			{
-				this.distance = this.minimumDistance;
+				distance = minimumDistance;
 			}
-			if (this.distance >= this.maximumDistance)
+			if (distance >= maximumDistance)
 			{
-				this.distance = this.maximumDistance;
+				distance = maximumDistance;
 			}
-			Quaternion quaternion = Quaternion.Euler(this.pitch, this.xSmooth, 0f);
-			Vector3 vector = new Vector3(0f, this.y, -this.distance);
-			Vector3 vector2 = quaternion * vector;
-			base.transform.rotation = quaternion;
+			Quaternion rotation = Quaternion.Euler(pitch, xSmooth, 0f);
+			transform.rotation = rotation;
 			// The orbit is centred on the world origin, not on a target object.
-			base.transform.position = vector2;
+			transform.position = rotation * new Vector3(0f, y, -distance);
 		}
 		else
 		{
-			this.xSmooth = this.x;
+			xSmooth = x;
 			// Lerping by deltaTime times 5 gets closer each frame without a fixed duration.
-			base.transform.rotation = Quaternion.Lerp(base.transform.rotation, this.targetRotation, Time.deltaTime * 5f);
-			base.transform.position = Vector3.Lerp(base.transform.position, this.targetPosition, Time.deltaTime * 5f);
+			transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, Time.deltaTime * 5f);
+			transform.position = Vector3.Lerp(transform.position, targetPosition, Time.deltaTime * 5f);
 			// Arrival needs both rotation and position within 0.1; euler angles that wrap around
 			// 360 can keep the angle gap large for a time.
-			if ((base.transform.rotation.eulerAngles - this.targetRotation.eulerAngles).magnitude < 0.1f && (base.transform.position - this.targetPosition).magnitude < 0.1f)
+			if ((transform.rotation.eulerAngles - targetRotation.eulerAngles).magnitude < 0.1f && (transform.position - targetPosition).magnitude < 0.1f)
 			{
-				this.cameraOnPosition = true;
+				cameraOnPosition = true;
 			}
 		}
 	}
