@@ -14,33 +14,28 @@ public class OnStartSendMessage : MonoBehaviour
 	private void Send()
 	{
 		// Nothing is sent without a function name; an unset target falls back to this object.
-		if (string.IsNullOrEmpty(this.functionName))
+		if (string.IsNullOrEmpty(functionName))
 		{
 			return;
 		}
 		
-		if (this.target == null)
+		if (target == null)
 		{
-			this.target = base.gameObject;
+			target = gameObject;
 		}
 		
-		if (this.includeChildren)
+		if (includeChildren)
 		{
 			// GetComponentsInChildren includes the target itself, so it receives the message too.
 			// The sender object is passed as the argument and missing receivers are ignored.
-			Transform[] componentsInChildren = this.target.GetComponentsInChildren<Transform>();
-			int i = 0;
-			int count = componentsInChildren.Length;
-			while (i < count)
+			foreach (Transform child in target.GetComponentsInChildren<Transform>())
 			{
-				Transform transform = componentsInChildren[i];
-				transform.gameObject.SendMessage(this.functionName, base.gameObject, SendMessageOptions.DontRequireReceiver);
-				i++;
+				child.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else
 		{
-			this.target.SendMessage(this.functionName, base.gameObject, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
