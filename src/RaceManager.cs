@@ -60,7 +60,7 @@ public class RaceManager : MonoBehaviour
     public GameObject checkPointsContainer;
     public CheckPoint[] checkPoints;
     public CheckPoint nextCheckPoint;
-    int i = 0;
+    int checkPointIndex = 0;
     
     
     //SkidMarks
@@ -289,19 +289,19 @@ public class RaceManager : MonoBehaviour
                 if (startPoint.passed == true)
                 {
                     // Check Point
-                    if (checkPoints.Length > 0 && i < checkPoints.Length)
+                    if (checkPoints.Length > 0 && checkPointIndex < checkPoints.Length)
                     {
-                        nextCheckPoint = checkPoints[i];
+                        nextCheckPoint = checkPoints[checkPointIndex];
                         if (nextCheckPoint != null)
                         {
                             if (nextCheckPoint.passed == true)
                             {
-                                i++;
+                                checkPointIndex++;
                             }
                         }
                         else
                         {
-                            i++;
+                            checkPointIndex++;
                         }
                     }
                     else // Finish
@@ -328,7 +328,7 @@ public class RaceManager : MonoBehaviour
                                 // Starting a new lap clears every passed flag, including the
                                 // finish, and disables the finish until the checkpoints are
                                 // passed, so the next lap has to pass them all again.
-                                i = 0;
+                                checkPointIndex = 0;
                                 ResetCheckPoints();
                                 currentLap++;
                                 lapTimer = 0f;
@@ -457,7 +457,7 @@ public class RaceManager : MonoBehaviour
 			{
 				// Finishing in half the time limit gives a multiplier of 1, faster gives more,
 				// slower gives less; e.g. a 120 s limit finished in 40 s gives 60/40 = 1.5.
-				timeMultiplier = (float)(timeLimitPerLap * numberOfLaps * 0.5f) / raceTimer;			
+				timeMultiplier = timeLimitPerLap * numberOfLaps * 0.5f / raceTimer;			
                 
 				// Cash is computed from raw points before the multiplier: 5000 points gives 25.
 				ObscuredInt tempCash = (int)pointsManager.totalPoints / 200;
@@ -556,20 +556,19 @@ public class RaceManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Three two-digit fields: minutes, seconds and hundredths. The last field is hundredths
-    /// despite its name, e.g. 75.5 gives "01:15:50".
+    /// Three two-digit fields: minutes, seconds and hundredths, e.g. 75.5 gives "01:15:50".
     /// </summary>
     public string FormatTime(float time)
     {
         int intTime = (int) (time * 100.0f);
         int minutes = intTime / 6000;
         int seconds = (intTime % 6000) / 100;
-        int milliseconds = (intTime % 100);
+        int hundredths = (intTime % 100);
 
 	    string result =
 		    ((minutes < 10) ? "0" + minutes : "" + minutes) + ":" +
 		    ((seconds < 10) ? "0" + seconds : "" + seconds) + ":" +
-		    ((milliseconds < 10) ? "0" + milliseconds : "" + milliseconds);
+		    ((hundredths < 10) ? "0" + hundredths : "" + hundredths);
 
         return result; 
     }

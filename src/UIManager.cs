@@ -237,12 +237,12 @@ public class UIManager : MonoBehaviour
         int intTime = (int) (time * 100.0f);
         int minutes = intTime / 6000;
         int seconds = (intTime % 6000) / 100;
-        int milliseconds = (intTime % 100);
+        int hundredths = (intTime % 100);
 
 	    string result =
 		    ((minutes < 10) ? "0" + minutes : "" + minutes) + ":" +
 		    ((seconds < 10) ? "0" + seconds : "" + seconds) + ":" +
-		    ((milliseconds < 10) ? "0" + milliseconds : "" + milliseconds);
+		    ((hundredths < 10) ? "0" + hundredths : "" + hundredths);
 
         return result; 
     }
