@@ -44,7 +44,7 @@ public class RaceAudioManager : MonoBehaviour {
 	public float pointsEarnedVolume = 1;
 	public float pointsEarnedPitch = 1;
 	public float backgroundMusicVolume = 1;
-	int i;
+	int musicIndex;
 	public PersistentData persistentData;
 
 	bool timerStarted;
@@ -131,7 +131,7 @@ public class RaceAudioManager : MonoBehaviour {
 			randomIndex = nextRandomIndex;
 			backgroundMusicSource.clip = backgroundMusic[randomIndex];
 		} else {
-			backgroundMusicSource.clip = backgroundMusic[i];
+			backgroundMusicSource.clip = backgroundMusic[musicIndex];
 		}
 		if(backgroundMusicTitle != null) {
 			backgroundMusicTitle.SetActive(true);
@@ -145,9 +145,9 @@ public class RaceAudioManager : MonoBehaviour {
 			timerStarted = true;
 		}
 		backgroundMusicSource.Play();
-		// i advances even in random mode, so it counts plays and limits how many tracks play
-		// before the end check.
-		i++;
+		// musicIndex advances even in random mode, so it counts plays and limits how many tracks
+		// play before the end check.
+		musicIndex++;
 	}
 	void Update() {
 		if(backgroundMusicSource != null && !AudioListener.pause) {
@@ -164,9 +164,9 @@ public class RaceAudioManager : MonoBehaviour {
 				if(!backgroundMusicSource.isPlaying) {
 					// After the last track, looping replays the final index, or a random one when
 					// randomizing, rather than restarting at zero.
-					if(i == backgroundMusic.Length) {
+					if(musicIndex == backgroundMusic.Length) {
 						if(loopBackgroundMusic) {
-							i = backgroundMusic.Length - 1;
+							musicIndex = backgroundMusic.Length - 1;
 							PlayMusic();
 						}
 					} else {
