@@ -30,7 +30,7 @@ public class PointsManager : MonoBehaviour
 	public int oldPartialPoints;
 	public int deltaPoints;
 	
-	private float tmpPartialPoints;
+	private float lostPoints;
 	
 	public bool isDrifting;
 	private bool driftCombo;
@@ -45,7 +45,7 @@ public class PointsManager : MonoBehaviour
 	public int bestCombo;
 	
 	public float driftTimer;
-	public float partialTime2;
+	public float bestAngleTimer;
 	public float collisionTimer;
 	public float proximityTimer;
 	
@@ -199,8 +199,8 @@ public class PointsManager : MonoBehaviour
 			{
 				if (!raceEnded)
 				{
-					if (tmpPartialPoints != 0.0f && collision)
-						partialPointsLabel.text = "\nPoints Lost!\n" + tmpPartialPoints;
+					if (lostPoints != 0.0f && collision)
+						partialPointsLabel.text = "\nPoints Lost!\n" + lostPoints;
 					else if (driftCombo)
 					{
 						partialPointsLabel.text = proximity + "\nDrift Combo x" + driftComboFactor + "\n";
@@ -299,18 +299,18 @@ public class PointsManager : MonoBehaviour
 			
 			if (bestDriftAngle < driftAngle)
 			{
-				partialTime2 += Time.deltaTime;
+				bestAngleTimer += Time.deltaTime;
 
 				// The best angle is saved only after it has been beaten for more than 0.25 s in a
 				// row, so brief spikes are not counted.
-				if (partialTime2 > 0.25f)
+				if (bestAngleTimer > 0.25f)
 				{
 					bestDriftAngle = driftAngle;
-					partialTime2 = 0.0f;					
+					bestAngleTimer = 0.0f;					
 				}
 			}
 			else
-				partialTime2 = 0.0f;
+				bestAngleTimer = 0.0f;
 		}
 		else
 			driftTime = 0.0f;
@@ -323,7 +323,7 @@ public class PointsManager : MonoBehaviour
 		{
 			collision = false;
 			collisionTimer = 0.0f;
-			tmpPartialPoints = 0.0f;
+			lostPoints = 0.0f;
 		}
 
 		hitDistance = 0.0f;
@@ -435,7 +435,7 @@ public class PointsManager : MonoBehaviour
 			// The lost amount is worked out before the resets below, and only for the first impact
 			// while the message is showing.
 			if (partialPoints != 0 && !collision)
-				tmpPartialPoints = partialPoints * Mathf.Max(driftComboFactor, 1) * proximityFactor;
+				lostPoints = partialPoints * Mathf.Max(driftComboFactor, 1) * proximityFactor;
 
 			driftComboFactor = 1;
 			proximityFactor = 1;
