@@ -14,7 +14,6 @@ public class SparkManager : MonoBehaviour
 
 	void Start()
 	{		
-		wallMaterial = wallMaterial;
 		StopSparkles();
 	}
 	
