@@ -458,19 +458,16 @@ public class MenuManager : MonoBehaviour
         saving = true;
         // The saved slots are read first, so that a save after a restart adds to them.
         LoadLocalLeaderboard();
-        PlayerLocalScore player;
-
-        player = new PlayerLocalScore();
+        PlayerLocalScore player = new PlayerLocalScore();
         player.playerName = persistentData.playerName;
         player.trackName = persistentData.trackId;
         player.trackTime = persistentData.trackTime;
         // Points are truncated to int for local storage.
         player.trackPoints = (int)persistentData.trackPoints;
         player.selectedVehicle = persistentData.selectedVehicle;
-        DateTime now = DateTime.Now;
         // The date is stored as text in month-day-year form. The online rows are shown in the same
         // form.
-        player.createTime = now.ToString("MM-dd-yyyy");
+        player.createTime = DateTime.Now.ToString("MM-dd-yyyy");
         playersLocalScore.Add(player);
 
         // Sort by points, highest first. List.Sort is not stable, so entries with equal points may
@@ -999,13 +996,11 @@ public class MenuManager : MonoBehaviour
 
     void LoadPlayerProfile()
     {
-        string tempPlayerName;
-
-        playerName.text = tempPlayerName = welcomePlayerName.text = persistentData.playerName;
+        playerName.text = welcomePlayerName.text = persistentData.playerName;
 
         // A non-empty name in PlayerPrefs replaces the one in persistentData.
         if (PlayerPrefs.GetString("playerName") != string.Empty)
-            playerName.text = tempPlayerName = welcomePlayerName.text = persistentData.playerName = PlayerPrefs.GetString("playerName");
+            playerName.text = welcomePlayerName.text = persistentData.playerName = PlayerPrefs.GetString("playerName");
 
         // Total points always come from PlayerPrefs, and a missing key gives 0.
         totalPoints.text = string.Empty + (persistentData.totalPoints = PlayerPrefs.GetInt("totalPoints"));
