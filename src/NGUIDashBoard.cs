@@ -7,7 +7,7 @@ public class NGUIDashBoard : MonoBehaviour {
     }
 
     public UILabel speedLabel;
-    public Unit speedUnit = 0;
+    public Unit speedUnit = Unit.kmh;
     public UISprite RPM_Sprite;
     public UILabel gearLabel;
     
