@@ -17,7 +17,6 @@ public class OrbitCamera : MonoBehaviour
 	public float minimumDistance = 5f;
 	public float maximumDistance = 100f;
 	private float smoothTime = 0.3f;
-	private Vector3 vdistance;
 	private Quaternion targetRotation;
 	private Vector3 targetPosition;
 
@@ -28,8 +27,7 @@ public class OrbitCamera : MonoBehaviour
 	private void OnEnable()
 	{
 		targetRotation = Quaternion.Euler(pitch, x, 0f);
-		vdistance = new Vector3(0f, y, -distance);
-		targetPosition = targetRotation * vdistance;
+		targetPosition = targetRotation * new Vector3(0f, y, -distance);
 		cameraOnPosition = false;
 	}
 
